@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Bonus_UIToggle : MonoBehaviour {
+	public Weapon weapon;
+	
+	public void OnToggleClick(){
+		GameOnLevel.instance.SetWeapon (weapon);
+	}
+}

@@ -1,0 +1,3 @@
+public static class CurrentBundle {
+    public static readonly string version = "1.1.2";
+}

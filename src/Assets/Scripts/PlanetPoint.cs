@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class PlanetPoint : MonoBehaviour {
+	public EnemyType pointType;
+}
