@@ -1,6 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+public enum LevelType{
+	enemiesNumber, time, endlessMode
+}
+
 [System.Serializable]
 public class EnemiesOnLevelTemplate{
 	public LevelType type;

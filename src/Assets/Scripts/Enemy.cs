@@ -1,5 +1,9 @@
 using UnityEngine;
 
+public enum EnemyType{
+	ground, water, flying
+}
+
 public class Enemy : MonoBehaviour {
 	public EnemyType type;
 	public float damage = 1;

@@ -1,5 +1,9 @@
 using UnityEngine;
 
+public enum ActionOnFaded{
+	destroy, hide
+}
+
 public class FadeOutSprite : MonoBehaviour {
 	public float fadeTime = 1;
 	public bool fadeChildren;

@@ -1,0 +1,84 @@
+// The host program: starts Volcano's "Enter" scene on the engine stand-in and runs it by the commands read from stdin.
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Volcano
+{
+	public const float Frame = 1 / 30f;
+
+	public static void Main()
+	{
+		Host.Reset();
+		Host.PrefsFile = "volcano.prefs";
+		Build();
+		Host.LoadScene("Enter");
+		string line;
+		while ((line = Console.ReadLine()) != null && Run(line))
+			;
+		PlayerPrefs.Save();
+	}
+
+	// Runs one command; false on quit.
+	public static bool Run(string command)
+	{
+		string[] words = command.Trim().Split(' ', 2);
+		float[] numbers = words.Length > 1 ? words[1].Split(' ').Select(n => float.TryParse(n, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0).ToArray() : new float[0];
+		switch (words[0])
+		{
+			case "wait":
+				for (int i = 0; i < Mathf.RoundToInt(numbers[0] / Frame); i++)
+					Host.Step(Frame);
+				return true;
+			case "touch":
+			case "move":
+				Host.Touch(new Vector2(numbers[0], numbers[1]));
+				break;
+			case "release":
+				Host.Touch();
+				break;
+			case "pinch":
+				var center = new Vector2(Screen.width / 2f, Screen.height / 2f);
+				Host.Touch(center - new Vector2(100, 0), center + new Vector2(100, 0));
+				Host.Step(Frame);
+				Host.Touch(center - new Vector2(100 + numbers[0] / 2, 0), center + new Vector2(100 + numbers[0] / 2, 0));
+				Host.Step(Frame);
+				Host.Touch();
+				break;
+			case "click":
+				GameObject target = GameObject.Find(words.Length > 1 ? words[1] : "");
+				if (target && target.GetComponent<Button>() is Button button)
+					button.onClick.Invoke();
+				else if (target && target.GetComponent<Toggle>() is Toggle toggle)
+					toggle.isOn = !toggle.isOn;
+				else
+					Console.WriteLine("nothing to click: " + command);
+				break;
+			case "load":
+				Application.LoadLevel(words[1]);
+				break;
+			case "show":
+				Console.Write(Show());
+				return true;
+			case "quit":
+				return false;
+			default:
+				Console.WriteLine("commands: wait SECONDS, touch X Y, move X Y, release, pinch PIXELS, click NAME, load SCENE, show, quit");
+				return true;
+		}
+		Host.Step(Frame);
+		return true;
+	}
+
+	// The scene's name, its active texts, windows and GUI labels.
+	public static string Show()
+	{
+		var live = Host.objects.Where(g => g.activeInHierarchy).ToList();
+		return "scene " + Host.scene + "\n"
+			+ string.Concat(live.Where(g => g.GetComponent<Text>() != null).Select(g => $"  {g.transform.parent?.name}/{g.name}: {g.GetComponent<Text>().text}\n"))
+			+ string.Concat(live.Where(g => new[] { "pnl", "grp_", "Tutorial_" }.Any(g.name.StartsWith)).Select(g => $"  window {g.name}\n"))
+			+ string.Concat(GUI.labels.Select(l => $"  label {l}\n"));
+	}
+}
