@@ -49,11 +49,13 @@ public static partial class Volcano
 				break;
 			case "click":
 				GameObject target = GameObject.Find(words.Length > 1 ? words[1] : "");
-				if (target && target.GetComponent<Button>() is Button button)
-					button.onClick.Invoke();
-				else if (target && target.GetComponent<Toggle>() is Toggle toggle)
+				Toggle toggle = target?.GetComponent<Toggle>();
+				Button button = target?.GetComponent<Button>();
+				if (toggle)
 					toggle.isOn = !toggle.isOn;
-				else
+				if (button)
+					button.onClick.Invoke();
+				if (!toggle && !button)
 					Console.WriteLine("nothing to click: " + command);
 				break;
 			case "load":

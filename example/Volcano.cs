@@ -58,13 +58,13 @@ public static partial class Volcano
 		bonusCarier = carier.AddComponent<BonusCarier>();
 		bonusCarier.bonusPrefab = bonus.Get<Bonus>();
 
-		GameObject toggle = UI("tglBonus", null, 0, 0, typeof(Toggle), typeof(Bonus_UIToggle));
+		// Its click (not its value) picks the weapon, as the scene's click event does.
+		GameObject toggle = Btn("tglBonus", null, null, 0, 0);
+		bonusToggle = toggle.AddComponent<Toggle>();
+		toggle.Get<Button>().onClick.AddListener(toggle.AddComponent<Bonus_UIToggle>().OnToggleClick);
 		Anim(toggle, "destroy=True", "Destroyed");
 		UI("Background", toggle.transform, 0, 0, typeof(Image));
 		Label("Count", toggle.transform, "");
-		var uiToggle = toggle.Get<Bonus_UIToggle>();
-		bonusToggle = toggle.Get<Toggle>();
-		bonusToggle.onValueChanged.AddListener(on => uiToggle.OnToggleClick());
 
 		foreach (string name in new[] { "1", "Asteroids", "EarthQuake", "MedKit" })
 		{
@@ -335,7 +335,8 @@ public static partial class Volcano
 	static GameObject Btn(string name, Transform parent, UnityAction click, float x = 0, float y = 0)
 	{
 		GameObject button = UI(name, parent, x, y, typeof(Button));
-		button.Get<Button>().onClick.AddListener(click);
+		if (click != null)
+			button.Get<Button>().onClick.AddListener(click);
 		return button;
 	}
 

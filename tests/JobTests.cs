@@ -182,4 +182,185 @@ public class JobTests
 		Assert.True(target == null);
 		Assert.Null(target.planetPoint);
 	}
+
+	[Fact]
+	public void Job09_Bonuses_ACarriedBonusShotIsCollectedAndArmsItsWeaponOnce()
+	{
+		GameOnLevel level = Play.Start("GameOnLevel", 101);
+		Bonus bonus = null;
+		for (int i = 0; i < 40 && bonus == null; i++)
+		{
+			Play.Run("wait 0.5");
+			bonus = Play.All<Bonus>().FirstOrDefault();
+		}
+		Weapon weapon = bonus.weapon;
+		Object.Instantiate(level.defaultWeapon.actionPrefab, bonus.transform.position * 1.15f, Quaternion.identity);
+		Play.Run("wait 1.5");
+		Assert.True(bonus == null);
+		Assert.True(Play.Shown("Tutorial_" + weapon.name.Substring(7) + "(Clone)") && level.gamePaused);
+		Play.Run("click btnCloseTutorial", "click tglBonus(Clone)", "touch 640 300");
+		Assert.Equal(weapon, level.currentWeapon);
+		GameObject gizmo = weapon.aimingType == AimingType.asteroids ? level.asteroidsAimingGizmo : weapon.aimingType == AimingType.earthQuake ? level.earthQuakeAimGizmo : level.medKitGizmo;
+		Assert.True(gizmo.activeSelf);
+		Play.Run("release");
+		Assert.False(gizmo.activeSelf);
+		Assert.Contains(Host.objects, g => g.name == weapon.actionPrefab.name + "(Clone)");
+		Assert.Equal(level.defaultWeapon, level.currentWeapon);
+		Assert.True(Play.All<Bonus_UIToggle>().Single().GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Destroyed"));
+	}
+
+	[Fact]
+	public void Job10_WinAndDefeat_AnOutlastedTimeLevelIsWonWithStarsThatAreSaved()
+	{
+		string prefs = Path.GetTempFileName();
+		Play.Start("Enter");
+		Host.PrefsFile = prefs;
+		PlayerPrefs.SetString("NotFirstStart", "true");
+		GameOnLevel.curLevel = new LevelScores(201, false, 0, 0);
+		Play.Run("wait 0.5", "load GameOnLevel", "wait 31");
+		GameOnLevel level = GameOnLevel.instance;
+		Assert.True(Play.Shown("pnlWin") && level.gamePaused);
+		int stars = PlayerPrefs.GetInt("level_201_stars");
+		Assert.InRange(stars, 1, 3);
+		Assert.Contains($"event Level_201/WIN//{Mathf.RoundToInt(level.polution)} metric1=1", GoogleAnalyticsV3.instance.hits);
+		Host.Reset();
+		Host.PrefsFile = prefs;
+		Assert.Equal("false", PlayerPrefs.GetString("level_202_locked"));
+		Assert.Equal(stars, PlayerPrefs.GetInt("level_201_stars"));
+		File.Delete(prefs);
+	}
+
+	[Fact]
+	public void Job11_PauseAndSettings_PauseKeepsSoundSettingsAndLeavesTheLevel()
+	{
+		GameOnLevel level = Play.Start("GameOnLevel", 101);
+		Play.Run("wait 1", "click btnPause");
+		Assert.True(level.gamePaused && Time.timeScale == 0 && Play.Shown("pnlPause"));
+		Play.Run("click tgl_Sound", "click tgl_Music", "wait 3");
+		Assert.Equal(0, AudioListener.volume);
+		Assert.Equal(("False", "False"), (PlayerPrefs.GetString("Sound"), PlayerPrefs.GetString("Music")));
+		Assert.Equal(0, Object.FindObjectOfType<AudioMgr>().bgrMusic.volume);
+		Play.Run("click btnResume");
+		Assert.False(level.gamePaused || Play.Shown("pnlPause"));
+		Host.ApplicationPause(true);
+		Assert.True(level.gamePaused && Play.Shown("pnlPause"));
+		Play.Run("click btnRestart", "wait 0.1");
+		Assert.True(level == null && GameOnLevel.instance != null && !Object.FindObjectOfType<AudioMgr>().IsMusicOn);
+		Play.Run("click btnPause", "click btnExit");
+		Assert.Equal("Menu", Host.scene);
+	}
+
+	[Fact]
+	public void Job12_PinchZoom_ClampsTheCameraAndScalesTheBackground()
+	{
+		Play.Start("GameOnLevel", 101);
+		Play.Run("wait 3");
+		Assert.Equal(10, Camera.main.orthographicSize, 2);
+		Play.Run("pinch 600", "wait 3");
+		Assert.Equal(3.8f, Camera.main.orthographicSize, 2);
+		Assert.Equal(3.8f * 0.17741936f + 0.22580642f, GameObject.FindWithTag("Background").transform.localScale.x, 2);
+		Play.Run("pinch -190", "wait 3");
+		Assert.Equal(3.8f + 190 * 10 / 720f, Camera.main.orthographicSize, 2);
+		Play.Run("pinch -190", "pinch -190", "wait 3");
+		Assert.Equal(10, Camera.main.orthographicSize, 2);
+	}
+
+	[Fact]
+	public void Job13_Tutorial_OpensPausedOnTheFirstStartAndClosingResumes()
+	{
+		GameOnLevel level = Play.Start("GameOnLevel", 101, firstStart: true);
+		Play.Run("wait 1.1");
+		Assert.True(Play.Shown("Tutorial_1(Clone)") && level.gamePaused && Time.timeScale == 0);
+		Assert.True(PlayerPrefs.HasKey("NotFirstStart"));
+		Play.Run("click btnCloseTutorial");
+		Assert.False(Play.Shown("Tutorial_1(Clone)") || level.gamePaused);
+		Assert.Equal(1, Time.timeScale);
+	}
+
+	[Fact]
+	public void Job14_Comics_PlaysAndATapEndsItIntoTheMenu()
+	{
+		Play.Start("Comics");
+		Play.Run("wait 0.6");
+		var comics = Object.FindObjectOfType<Comics>();
+		Assert.True(comics.GetComponent<AudioSource>().isPlaying);
+		Assert.True(comics.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Playing"));
+		Assert.Equal(5 * 720 / 1280f / 0.6f, comics.GetComponentInChildren<Camera>().orthographicSize, 3);
+		Play.Run("touch 100 100", "release");
+		Assert.Equal("Menu", Host.scene);
+	}
+
+	[Fact]
+	public void Job15_Equations_NestMaxMinAndRandomInArithmetic()
+	{
+		Assert.Equal(13, EquationParser.parseMathString("Max(2,Min(7,3))*4-10/5+7%4"));
+		Assert.Equal(6, EquationParser.parseMathString("Max(Random(5,5),Min(6,Max(1,9)))"));
+	}
+
+	[Fact]
+	public void Job16_SpriteFades_TheMenuStartPlaneFadesAndGoes()
+	{
+		Play.Start("Menu");
+		var plane = Object.FindObjectOfType<FadeStartPlane>();
+		Play.Run("wait 0.5");
+		Assert.InRange(plane.GetComponent<UnityEngine.UI.Image>().color.a, 0.05f, 0.95f);
+		Play.Run("wait 5");
+		Assert.True(plane == null);
+	}
+
+	[Fact]
+	public void Job17_Motion_CloudsSpinMountainsSwingRocksFaceOutTheCameraShakesAndGizmosBlink()
+	{
+		GameOnLevel level = Play.Start("GameOnLevel", 101);
+		Play.Run("wait 2");
+		Transform planet = level.planet.transform, cloud = planet.GetComponentInChildren<CloudSlower>().transform;
+		Assert.NotEqual(new Vector3(4.5f, 4.5f), cloud.position);
+		Assert.Equal(new Vector3(4.5f, 4.5f).magnitude, cloud.position.magnitude, 3);
+		Transform mountain = planet.GetComponentInChildren<FlyingMountain>().transform;
+		Vector3 min = planet.Find("MinPos").position, max = planet.Find("MaxPos").position;
+		Assert.Equal((max - min).magnitude, (mountain.position - min).magnitude + (max - mountain.position).magnitude, 3);
+		Transform rock = planet.Find("Rock");
+		Assert.Equal(0, Vector3.Angle(rock.up, rock.position - planet.position), 1);
+		Transform camera = Camera.main.transform;
+		camera.GetComponent<ShakeCamera>().ShakeCameraNow(2);
+		Play.Run("wait 0.1");
+		Assert.NotEqual(new Vector3(0, 0, -10), camera.localPosition);
+		Play.Run("wait 3");
+		Assert.Equal(new Vector3(0, 0, -10), camera.localPosition);
+		level.medKitGizmo.SetActive(true);
+		Play.Run("wait 0.1");
+		Assert.Equal((Mathf.Cos(Time.time * 10) + 3) / 4, level.medKitGizmo.transform.GetChild(0).GetComponent<Renderer>().sharedMaterial.color.a, 4);
+	}
+
+	[Fact]
+	public void Job18_TrailAndLayers_TheTrailKeepsItsLengthBehindTheShotAndRenderersTakeTheirLayer()
+	{
+		GameOnLevel level = Play.Start("GameOnLevel", 101);
+		Play.Run("wait 1", "touch 640 300", "move 700 300", "wait 0.5", "release", "wait 0.5");
+		var shot = Object.FindObjectOfType<WPrefab_FireBall>();
+		Mesh mesh = shot.transform.Find("trail").GetComponent<MeshFilter>().mesh;
+		Assert.Equal(new[] { 0, 1, 3, 0, 3, 2 }, mesh.triangles);
+		Assert.Equal(1, ((mesh.vertices[0] + mesh.vertices[1]) / 2 - (mesh.vertices[2] + mesh.vertices[3]) / 2).magnitude, 3);
+		Renderer trees = level.planet.transform.Find("Assets").GetChild(0).GetComponent<Renderer>();
+		Assert.Equal(("Assets", 2), (trees.sortingLayerName, trees.sortingOrder));
+		Assert.Equal("Materics", level.planet.transform.Find("Materics").GetComponent<SpriteRenderer>().sortingLayerName);
+	}
+
+	[Fact]
+	public void Job19_Hud_FpsSliderUfoAndTheVolcanosVoice()
+	{
+		GameOnLevel level = Play.Start("GameOnLevel", 101);
+		Play.Run("wait 1.5");
+		Assert.InRange(int.Parse(GUI.labels.Single().Substring(4)), 28, 32);
+		Assert.True(level.vulcano.GetComponents<AudioSource>()[0].isPlaying);
+		Play.Run("wait 20");
+		var slider = Object.FindObjectOfType<EnemiesSlider>().transform;
+		Assert.Equal(Vector2.Lerp(slider.GetChild(1).GetComponent<RectTransform>().anchoredPosition, slider.GetChild(2).GetComponent<RectTransform>().anchoredPosition, 1),
+			slider.GetChild(0).GetComponent<RectTransform>().anchoredPosition);
+		foreach (EnemyUfo ufo in Play.All<EnemyUfo>())
+			Assert.True(ufo.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(ufo.planetPoint.GetComponent<PlanetPoint>().pointType == EnemyType.water ? "OverWater" : "OverLand"));
+		level.polution = 70;
+		Play.Run("wait 0.1");
+		Assert.True(level.vulcano.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Sad"));
+	}
 }

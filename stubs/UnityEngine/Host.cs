@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -332,7 +331,7 @@ namespace UnityEngine
 					dc[Remap(e.Key, map)] = Remap(e.Value, map);
 				copy = dc;
 			}
-			else if (type.Assembly == typeof(Object).Assembly || type.IsDefined(typeof(CompilerGeneratedAttribute)))
+			else if (type.Assembly == typeof(Object).Assembly)
 			{
 				copy = memberwiseClone.Invoke(v, null);
 				map[v] = copy;
