@@ -156,12 +156,7 @@ public class JobTests
 	public void Job08_AimAndShoot_TheShotFlysAsPreviewedAndDestroysTheEnemyItHits()
 	{
 		GameOnLevel level = Play.Start("GameOnLevel", 101);
-		Enemy target = null;
-		for (int i = 0; i < 30 && target == null; i++)
-		{
-			Play.Run("wait 1");
-			target = Play.All<Enemy>().FirstOrDefault(e => Mathf.Abs(e.transform.position.x) < 1.3f && e.transform.position.y > 0);
-		}
+		Enemy target = Play.WaitFor<Enemy>(e => Mathf.Abs(e.transform.position.x) < 1.3f && e.transform.position.y > 0);
 		Vector3[] preview = level.GetComponent<LineRenderer>().positions;
 		float Miss() => preview.Min(p => (p - target.transform.position).magnitude);
 		Play.Run("touch 640 300");
@@ -187,12 +182,7 @@ public class JobTests
 	public void Job09_Bonuses_ACarriedBonusShotIsCollectedAndArmsItsWeaponOnce()
 	{
 		GameOnLevel level = Play.Start("GameOnLevel", 101);
-		Bonus bonus = null;
-		for (int i = 0; i < 40 && bonus == null; i++)
-		{
-			Play.Run("wait 0.5");
-			bonus = Play.All<Bonus>().FirstOrDefault();
-		}
+		Bonus bonus = Play.WaitFor<Bonus>();
 		Weapon weapon = bonus.weapon;
 		Object.Instantiate(level.defaultWeapon.actionPrefab, bonus.transform.position * 1.15f, Quaternion.identity);
 		Play.Run("wait 1.5");
@@ -357,6 +347,7 @@ public class JobTests
 		var slider = Object.FindObjectOfType<EnemiesSlider>().transform;
 		Assert.Equal(Vector2.Lerp(slider.GetChild(1).GetComponent<RectTransform>().anchoredPosition, slider.GetChild(2).GetComponent<RectTransform>().anchoredPosition, 1),
 			slider.GetChild(0).GetComponent<RectTransform>().anchoredPosition);
+		Assert.NotEmpty(Play.All<EnemyUfo>());
 		foreach (EnemyUfo ufo in Play.All<EnemyUfo>())
 			Assert.True(ufo.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(ufo.planetPoint.GetComponent<PlanetPoint>().pointType == EnemyType.water ? "OverWater" : "OverLand"));
 		level.polution = 70;

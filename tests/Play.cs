@@ -1,7 +1,9 @@
 // Starts Volcano the way the example does (its scenes and assets on the engine stand-in) and drives it by the example's commands.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.UI;
 using Xunit;
 
@@ -26,6 +28,19 @@ static class Play
 	{
 		foreach (string command in commands)
 			Volcano.Run(command);
+	}
+
+	// Runs the game until such a thing is there (half a minute at most).
+	public static T WaitFor<T>(Func<T, bool> which = null)
+	{
+		for (int i = 0; i < 60; i++)
+		{
+			T found = All<T>().FirstOrDefault(which ?? (t => true));
+			if (found != null)
+				return found;
+			Run("wait 0.5");
+		}
+		return default;
 	}
 
 	public static IEnumerable<T> All<T>() => Host.objects.Select(g => g.GetComponent<T>()).Where(c => c != null);
