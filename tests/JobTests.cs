@@ -39,7 +39,7 @@ public class JobTests
 		Assert.False(Play.Child("Level1_02", "Locker").activeSelf);
 		Assert.True(Play.Child("Endless1_03", "Locker").activeSelf);
 		Assert.Equal("0:01:15", Play.Child("Endless1_03", "Time").GetComponent<UnityEngine.UI.Text>().text);
-		Play.Run("click Level1_03", "wait 0.1");
+		Play.Run("click Endless1_03", "wait 0.1");
 		Assert.Equal("Menu", Host.scene);
 		Play.Run("click Level1_02", "wait 0.1");
 		Assert.Equal("GameOnLevel", Host.scene);
