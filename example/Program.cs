@@ -12,6 +12,7 @@ public static partial class Volcano
 	public static void Main()
 	{
 		Host.Reset();
+		Host.SetScreen(1280, 720);
 		Host.PrefsFile = "volcano.prefs";
 		Build();
 		Host.LoadScene("Enter");

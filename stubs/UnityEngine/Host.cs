@@ -54,11 +54,7 @@ namespace UnityEngine
 			try { build(); } finally { makingAssets = false; }
 		}
 
-		public static T Asset<T>(string path, T asset) where T : Object
-		{
-			assets[path] = asset;
-			return asset;
-		}
+		public static void Asset(string path, Object asset) => assets[path] = asset;
 
 		internal static Object Load(string path, Type type)
 		{

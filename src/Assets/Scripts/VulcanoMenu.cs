@@ -22,7 +22,7 @@ public class VulcanoMenu : MonoBehaviour {
 				int index = (g+1)*100+i+1;
 				bool locked = !bought || (i>0 && PlayerPrefs.GetString("level_"+index+"_locked","true")!="false");
 				LevelSelectButton button = galaxies[g].GetChild(i).GetComponent<LevelSelectButton>();
-				button.name = button.name.Split('_')[0];
+				button.name = button.name.Split('_')[0];//SetLevel appends the level number
 				button.SetLevel(new LevelScores(index, locked, PlayerPrefs.GetInt("level_"+index+"_stars",0), PlayerPrefs.GetInt("level_"+index+"_scores",0)));
 			}
 		}
