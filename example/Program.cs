@@ -75,13 +75,25 @@ public static partial class Volcano
 		return true;
 	}
 
-	// The scene's name, its active texts, windows and GUI labels.
+	// The scene's name, its active texts, windows, GUI labels and toggles, the level buttons' stars, and in a level the
+	// zoom, the trajectory preview's end and where each enemy, shot and bonus is on the screen (in `touch` pixels).
 	public static string Show()
 	{
 		var live = Host.objects.Where(g => g.activeInHierarchy).ToList();
+		UnityEngine.Camera camera = UnityEngine.Camera.main;
+		string At(Vector3 p) { Vector2 s = RectTransformUtility.WorldToScreenPoint(camera, p); return $"{s.x:0} {s.y:0}"; }
+		GameOnLevel level = live.Select(g => g.GetComponent<GameOnLevel>()).FirstOrDefault(l => l);
+		LineRenderer preview = level?.GetComponent<LineRenderer>();
 		return "scene " + Host.scene + "\n"
 			+ string.Concat(live.Where(g => g.GetComponent<Text>() != null).Select(g => $"  {g.transform.parent?.name}/{g.name}: {g.GetComponent<Text>().text}\n"))
 			+ string.Concat(live.Where(g => new[] { "pnl", "grp_", "Tutorial_" }.Any(g.name.StartsWith)).Select(g => $"  window {g.name}\n"))
-			+ string.Concat(GUI.labels.Select(l => $"  label {l}\n"));
+			+ string.Concat(GUI.labels.Select(l => $"  label {l}\n"))
+			+ string.Concat(live.Select(g => g.GetComponent<Toggle>()).Where(t => t).Select(t => $"  toggle {t.name}: {(t.isOn ? "on" : "off")}\n"))
+			+ string.Concat(live.Select(g => g.GetComponent<LevelSelectButton>()).Where(b => b)
+				.Select(b => $"  {b.name}: {live.Count(s => s.name == "Star" && s.transform.parent.parent == b.transform)} stars\n"))
+			+ (level ? $"  zoom {camera.orthographicSize:0.##}\n" : "")
+			+ (preview && preview.enabled ? $"  trajectory ends at {At(preview.positions[^1])}\n" : "")
+			+ string.Concat(live.Where(g => g.GetComponent<Enemy>() || g.GetComponent<WPrefab_FireBall>() || g.GetComponent<Bonus>())
+				.Select(g => $"  {g.name} at {At(g.transform.position)}\n"));
 	}
 }
