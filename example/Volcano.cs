@@ -128,7 +128,7 @@ public static partial class Volcano
 		layer.orderInLayer = 2;
 		Obj("VulcanoPos", planet.transform).At(0, 4.25f);
 		GameObject points = Obj("PlanetPoints", planet.transform);
-		float[] angles = { 102, 78, 110, 70, 150, 30, 200, 250, 300, 340 };
+		float[] angles = { 100, 80, 104, 76, 108, 72, 96, 84, 92, 88 };
 		for (int i = 0; i < angles.Length; i++)
 		{
 			var position = Quaternion.Euler(0, 0, angles[i]) * new Vector3(4.25f, 0, 0);

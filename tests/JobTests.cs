@@ -165,7 +165,7 @@ public class JobTests
 			Play.Run($"move {x} 300", "wait 0.3");
 		Play.Run("release");
 		Assert.True(Miss() < 0.7f);
-		var shot = Object.FindObjectOfType<WPrefab_FireBall>();
+		var shot = Play.All<WPrefab_FireBall>().Single(s => s is not BonusCarier);
 		for (int i = 0; i < 300 && shot != null; i++)
 		{
 			Assert.True(preview.Min(p => (p - shot.transform.position).magnitude) < 0.001f);
