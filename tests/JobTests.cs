@@ -1,5 +1,6 @@
 // One test a job of the game, each from the job's start in the example.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -41,7 +42,9 @@ public class JobTests
 		Assert.Equal("0:01:15", Play.Child("Endless1_03", "Time").GetComponent<UnityEngine.UI.Text>().text);
 		Play.Run("click Endless1_03", "wait 0.1");
 		Assert.Equal("Menu", Host.scene);
-		Play.Run("click Level1_02", "wait 0.1");
+		GameObject.Find("Level1_02").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Assert.NotNull(GameObject.Find("LoadingScreen").GetComponent<UnityEngine.UI.Text>().font);
+		Play.Run("wait 0.1");
 		Assert.Equal("GameOnLevel", Host.scene);
 		Assert.Equal(102, GameOnLevel.curLevel.index);
 	}
@@ -159,6 +162,8 @@ public class JobTests
 		Enemy target = Play.WaitFor<Enemy>(e => Mathf.Abs(e.transform.position.x) < 1.3f && e.transform.position.y > 0);
 		Vector3[] preview = level.GetComponent<LineRenderer>().positions;
 		float Miss() => preview.Min(p => (p - target.transform.position).magnitude);
+		Play.Run("touch 60 660", "release");
+		Assert.DoesNotContain(Play.All<WPrefab_FireBall>(), s => s is not BonusCarier);
 		Play.Run("touch 640 300");
 		Assert.Equal(Vulcano.VulcanoState.aim, level.vulcano.state);
 		for (int x = 480; x <= 800 && Miss() > 0.3f; x += 8)
@@ -285,6 +290,9 @@ public class JobTests
 	{
 		Assert.Equal(13, EquationParser.parseMathString("Max(2,Min(7,3))*4-10/5+7%4"));
 		Assert.Equal(6, EquationParser.parseMathString("Max(Random(5,5),Min(6,Max(1,9)))"));
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		Assert.Equal(5, EquationParser.parseMathString("Min(2.5,3)*2"));
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 	}
 
 	[Fact]
@@ -331,6 +339,9 @@ public class JobTests
 		Mesh mesh = shot.transform.Find("trail").GetComponent<MeshFilter>().mesh;
 		Assert.Equal(new[] { 0, 1, 3, 0, 3, 2 }, mesh.triangles);
 		Assert.Equal(1, ((mesh.vertices[0] + mesh.vertices[1]) / 2 - (mesh.vertices[2] + mesh.vertices[3]) / 2).magnitude, 3);
+		shot.transform.localScale = new Vector3(1, 2, 1);
+		Play.Run("wait 0.1");
+		Assert.Equal(shot.GetComponent<SpriteRenderer>().sprite.bounds.max.y, ((mesh.vertices[0] + mesh.vertices[1]) / 2).y, 3);
 		Renderer trees = level.planet.transform.Find("Assets").GetChild(0).GetComponent<Renderer>();
 		Assert.Equal(("Assets", 2), (trees.sortingLayerName, trees.sortingOrder));
 		Assert.Equal("Materics", level.planet.transform.Find("Materics").GetComponent<SpriteRenderer>().sortingLayerName);

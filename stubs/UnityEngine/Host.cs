@@ -347,6 +347,8 @@ namespace UnityEngine
 	public static class Resources
 	{
 		public static T Load<T>(string path) where T : Object => (T)Host.Load(path, typeof(T));
+		// The engine's own resources (its default font): a blank one of that name.
+		public static T GetBuiltinResource<T>(string path) where T : Object, new() => new T { name = path };
 	}
 
 	public static class Debug

@@ -28,6 +28,8 @@ namespace UnityEngine
 {
 	public sealed class Canvas : Behaviour { }
 
+	public sealed class Font : Object { }
+
 	// A RectTransform covers sizeDelta around its screen position.
 	public static class RectTransformUtility
 	{
@@ -56,6 +58,7 @@ namespace UnityEngine.UI
 	public sealed class Text : Graphic
 	{
 		public string text = "";
+		public Font font;
 	}
 
 	public sealed class Image : Graphic

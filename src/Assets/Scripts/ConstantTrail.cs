@@ -89,7 +89,7 @@ public class ConstantTrail : MonoBehaviour {
 
 	void Update () {
 		if(spr.sprite != null){
-			newPositions[0] = transform.TransformPoint(new Vector3(spr.sprite.bounds.center.x, spr.sprite.bounds.max.y * transform.localScale.y, 0));
+			newPositions[0] = transform.TransformPoint(new Vector3(spr.sprite.bounds.center.x, spr.sprite.bounds.max.y, 0));
 			for(int i = 1; i < segments; ++i){
 				newPositions[i] = newPositions[i - 1] - (newPositions[i - 1] - newPositions[i]).normalized * (spr.sprite.bounds.size.y * transform.localScale.y / (segments - 1));
 			}

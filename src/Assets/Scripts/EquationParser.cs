@@ -60,7 +60,7 @@ public class EquationParser {
 				result = UnityEngine.Random.Range(parseMathString(strValues[0]), parseMathString(strValues[1]));
 			}
 
-			copy = copy.Substring (0, startFind - toFind.Length) + result.ToString () + copy.Substring (endFind + 2, copy.Length - endFind - 2);
+			copy = copy.Substring (0, startFind - toFind.Length) + result.ToString (System.Globalization.CultureInfo.InvariantCulture) + copy.Substring (endFind + 2, copy.Length - endFind - 2);
 		}
 		return copy;
 	}

@@ -37,7 +37,9 @@ public class VulcanoMenu : MonoBehaviour {
 
 	//over the current scene, until the next one replaces it
 	public static void ShowLoadingScreen(){
-		new GameObject("LoadingScreen", typeof(RectTransform), typeof(Canvas), typeof(Text)).GetComponent<Text>().text = "Loading...";
+		Text loading = new GameObject("LoadingScreen", typeof(RectTransform), typeof(Canvas), typeof(Text)).GetComponent<Text>();
+		loading.text = "Loading...";
+		loading.font = Resources.GetBuiltinResource<Font>("Arial.ttf");
 	}
 
 	public void ShowErrorWindow(){

@@ -368,8 +368,8 @@ public class GameOnLevel : MonoBehaviour
 
     bool checkButtons()
     {
-        overUIButton = RectTransformUtility.RectangleContainsScreenPoint(btnPause.GetComponent<RectTransform>(), RectTransformUtility.WorldToScreenPoint(Camera.main, Input.mousePosition), Camera.main)
-            || RectTransformUtility.RectangleContainsScreenPoint(grp_BonusesTougleGroup.GetComponent<RectTransform>(), RectTransformUtility.WorldToScreenPoint(Camera.main, Input.mousePosition), Camera.main);
+        overUIButton = RectTransformUtility.RectangleContainsScreenPoint(btnPause.GetComponent<RectTransform>(), Input.mousePosition, Camera.main)
+            || RectTransformUtility.RectangleContainsScreenPoint(grp_BonusesTougleGroup.GetComponent<RectTransform>(), Input.mousePosition, Camera.main);
         return overUIButton;
     }
 
@@ -677,7 +677,7 @@ public class GameOnLevel : MonoBehaviour
         yield return new WaitForSeconds(2);
         while (true)
         {
-            float bonDelay = EquationParser.parseMathString(EGTemplate.bonusGenDelayEqn.Replace("time", (Time.time - timeLevelStarted).ToString()));
+            float bonDelay = EquationParser.parseMathString(EGTemplate.bonusGenDelayEqn.Replace("time", (Time.time - timeLevelStarted).ToString(System.Globalization.CultureInfo.InvariantCulture)));
             VDebug("Delay before next bonus: " + bonDelay);
             yield return new WaitForSeconds(bonDelay);
             int rndIndex = BonusesIndexesChanced[Random.Range(0, 100)];
