@@ -8,7 +8,7 @@ public class GoogleAnalyticsObject : MonoBehaviour  {
 		analytics.bundleVersion = CurrentBundle.version;
 		//Set the values before instantiating the object with the values set
 		
-		GameObject gao = Instantiate(analytics.gameObject) as GameObject;
+		GameObject gao = Instantiate(analytics.gameObject);
 		gao.name = analytics.name;
 		
 		DontDestroyOnLoad(gao);

@@ -135,15 +135,15 @@ public class GameOnLevel : MonoBehaviour
         planet.SetPolution(-10);
         planet.SetPolution(0);
 
-        targetZoom = Camera.main.orthographicSize * planet.transform.localScale.x; ;
+        targetZoom = Camera.main.orthographicSize * planet.transform.localScale.x;
 
         Camera.main.orthographicSize = 3.8f;
 
-        asteroidsAimingGizmo = (GameObject)Instantiate(Resources.Load<GameObject>("Weapons/" + "AsteroidsGizmo"));
+        asteroidsAimingGizmo = Instantiate(Resources.Load<GameObject>("Weapons/" + "AsteroidsGizmo"));
         asteroidsAimingGizmo.transform.position = Vector3.zero;
-        earthQuakeAimGizmo = (GameObject)Instantiate(Resources.Load<GameObject>("Weapons/" + "EarthQuakeGizmo"));
+        earthQuakeAimGizmo = Instantiate(Resources.Load<GameObject>("Weapons/" + "EarthQuakeGizmo"));
         earthQuakeAimGizmo.transform.position = Vector3.zero;
-        medKitGizmo = (GameObject)Instantiate(Resources.Load<GameObject>("Weapons/" + "MedKitGizmo"));
+        medKitGizmo = Instantiate(Resources.Load<GameObject>("Weapons/" + "MedKitGizmo"));
         medKitGizmo.transform.position = Vector3.zero;
 
         asteroidsAimingGizmo.SetActive(false);
@@ -246,7 +246,7 @@ public class GameOnLevel : MonoBehaviour
         else
             tutorialName = "Tutorial_" + bonusName.Substring(7);
         VDebug("Showing tutorial for:" + tutorialName);
-        var window = (Transform)Instantiate(Resources.Load<Transform>(tutorialName));
+        var window = Instantiate(Resources.Load<Transform>(tutorialName));
         window.SetParent(gui_defeatWindow.transform.parent);
         window.localScale = Vector3.one;
         window.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
@@ -539,7 +539,7 @@ public class GameOnLevel : MonoBehaviour
         if (mouseAngle > gizmoMaxAngle)
             mouseAngle = gizmoMaxAngle;
 
-        initPosition = Vector3.SmoothDamp(initPosition, mousePosition - (Vector3)(Quaternion.Euler(0, 0, -mouseAngle * mouseSide) * (shootingPointUpVector * gizmoRadius)), ref refSpeed2, 0.2f);
+        initPosition = Vector3.SmoothDamp(initPosition, mousePosition - Quaternion.Euler(0, 0, -mouseAngle * mouseSide) * (shootingPointUpVector * gizmoRadius), ref refSpeed2, 0.2f);
 
         curForce = Mathf.Sin(AngleConv * 90 * Mathf.Deg2Rad) * (maxForce - minForce) + minForce;
         curAngle = Mathf.Lerp(0, maxAngle, AngleConv * 2) * -mouseSide;
@@ -700,9 +700,9 @@ public class GameOnLevel : MonoBehaviour
     {
         if (!bonusWeapons.ContainsKey(bonusWeapon))
         {
-            Toggle newToggle = (Toggle)Instantiate(bonusToggle);
+            Toggle newToggle = Instantiate(bonusToggle);
             newToggle.GetComponent<RectTransform>().SetParent(grp_BonusesTougleGroup.transform);
-            newToggle.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
+            newToggle.GetComponent<RectTransform>().localScale = Vector3.one;
             newToggle.group = grp_BonusesTougleGroup;
             newToggle.transform.FindChild("Background").GetComponent<Image>().sprite = bonusWeapon.GetComponent<SpriteRenderer>().sprite;
             newToggle.GetComponent<Bonus_UIToggle>().weapon = bonusWeapon;
@@ -831,7 +831,7 @@ public class GameOnLevel : MonoBehaviour
         try
         {
             EventHitBuilder eh = new EventHitBuilder();
-            eh.SetEventCategory("Level_" + curLevel.index).SetEventAction(win ? "WIN" : "DEFEAT").SetEventValue((long)(EGTemplate.type == LevelType.endlessMode ? Mathf.RoundToInt(curEndlessLevelTime) : Mathf.RoundToInt(polution))).SetCustomMetric(win ? 1 : 2, "1");
+            eh.SetEventCategory("Level_" + curLevel.index).SetEventAction(win ? "WIN" : "DEFEAT").SetEventValue(EGTemplate.type == LevelType.endlessMode ? Mathf.RoundToInt(curEndlessLevelTime) : Mathf.RoundToInt(polution)).SetCustomMetric(win ? 1 : 2, "1");
             GoogleAnalyticsV3.instance.LogEvent(eh);
         }
         catch
