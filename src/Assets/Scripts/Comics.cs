@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class Comics : MonoBehaviour {
 	void Start () {
-		float xx = Screen.height/(Screen.width*1f);
-		GetComponentInChildren<Camera>().orthographicSize = GetComponentInChildren<Camera>().orthographicSize * xx / 0.6f;
+		float heightToWidth = Screen.height/(Screen.width*1f);
+		GetComponentInChildren<Camera>().orthographicSize = GetComponentInChildren<Camera>().orthographicSize * heightToWidth / 0.6f;
 		GetComponent<AudioSource>().Play ();
 		GetComponent<AudioSource>().Pause ();
 		GetComponent<AudioSource>().timeSamples = 0;

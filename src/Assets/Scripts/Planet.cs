@@ -3,7 +3,7 @@ using UnityEngine;
 public class Planet : MonoBehaviour {
 	public float polution = 0.0f;
 
-	private float tmp1,tmp2;
+	private float steppedPolution,smoothedPolution;
 	private Material waterMat,matericsMat,assetMat;
 	private Transform clouds;
 	private Texture2D matericsTexture;
@@ -57,10 +57,10 @@ public class Planet : MonoBehaviour {
 
 		RenderTexture.active = temp_rt;
 		
-		Texture2D _tmp = new Texture2D(textureSize,textureSize,TextureFormat.ARGB32,false);
+		Texture2D renderedTexture = new Texture2D(textureSize,textureSize,TextureFormat.ARGB32,false);
 
-		_tmp.ReadPixels(new Rect(0,0,textureSize,textureSize),0,0,false);
-		_tmp.Apply();	
+		renderedTexture.ReadPixels(new Rect(0,0,textureSize,textureSize),0,0,false);
+		renderedTexture.Apply();	
 
 		RenderTexture.active = null;
 		virtuCam.targetTexture = null;
@@ -74,7 +74,7 @@ public class Planet : MonoBehaviour {
 
 
 		sr.sortingLayerName = "Materics";
-		sr.sprite = Sprite.Create(_tmp,new Rect(0.0f,0,textureSize,textureSize),new Vector2(0.5f,0.5f), textureSize/(2*virtuCam.GetComponent<Camera>().orthographicSize));
+		sr.sprite = Sprite.Create(renderedTexture,new Rect(0.0f,0,textureSize,textureSize),new Vector2(0.5f,0.5f), textureSize/(2*virtuCam.GetComponent<Camera>().orthographicSize));
 		sr.material = matericsMat;
 		matericsMat = sr.material;
 		sr.material.color = Color.white;
@@ -89,14 +89,14 @@ public class Planet : MonoBehaviour {
 		return (Mathf.Tan(-45f*Mathf.Deg2Rad + value*90*Mathf.Deg2Rad)+1)/2;
 	}
 	public void SetPolution(float _polution){
-		tmp1 = Mathf.Floor(_polution/10)/10;
-		if(polution==tmp1)return;
-		polution = tmp1;
+		steppedPolution = Mathf.Floor(_polution/10)/10;
+		if(polution==steppedPolution)return;
+		polution = steppedPolution;
 
-		tmp2 = GetPolutionSmoothedValue(polution);
-		waterMat.SetFloat("_Mix",Mathf.Min(tmp2,1));
-		matericsMat.SetFloat("_Mix",Mathf.Min(tmp2,1));
-		assetMat.SetFloat("_Mix",Mathf.Min(tmp2,1));
+		smoothedPolution = GetPolutionSmoothedValue(polution);
+		waterMat.SetFloat("_Mix",Mathf.Min(smoothedPolution,1));
+		matericsMat.SetFloat("_Mix",Mathf.Min(smoothedPolution,1));
+		assetMat.SetFloat("_Mix",Mathf.Min(smoothedPolution,1));
 	}
 
 

@@ -16,12 +16,12 @@ public class ShakeCamera : MonoBehaviour {
 	private float curPos;
 	private float curPosSpeed;
 	public bool shakeOnStart;
-	private bool shkeEnabled;
+	private bool shakeEnabled;
 	void Start () {
 		initPos = transform.localPosition;
 		
 		if(shakeOnStart){
-			shkeEnabled = true;
+			shakeEnabled = true;
 			ShakeCameraNow();
 		}
 		else{
@@ -30,7 +30,7 @@ public class ShakeCamera : MonoBehaviour {
 	}
 
 	void EnableShaking(){
-		shkeEnabled = true;
+		shakeEnabled = true;
 	}
 	
 	void FixedUpdate () {
@@ -60,7 +60,7 @@ public class ShakeCamera : MonoBehaviour {
 		posover = false;
 	}
 	public void ShakeCameraNow(float power){
-		if(!shkeEnabled)return;
+		if(!shakeEnabled)return;
 		posSpeed=Random.insideUnitCircle*power;
 		if(curPosSpeed<posSpeed.magnitude)ShakeCameraNow();
 	}

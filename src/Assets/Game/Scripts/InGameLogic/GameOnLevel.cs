@@ -34,7 +34,7 @@ public class GameOnLevel : MonoBehaviour
     public float gizmoMaxAngle = 120f;
     public float fireRate = 2;
 
-    private int traejVertCount = 400;
+    private int trajVertCount = 400;
     public float maxForce = 10f;
     public float minForce = 2f;
     public float maxAngle = 20f;
@@ -114,7 +114,7 @@ public class GameOnLevel : MonoBehaviour
         if (curLevel == null) curLevel = new LevelScores();
 
         trajPreviewLine = GetComponent<LineRenderer>();
-        trajPreviewLine.SetVertexCount(traejVertCount);
+        trajPreviewLine.SetVertexCount(trajVertCount);
         trajPreviewLine.enabled = false;
 
         planet = FindObjectOfType<Planet>();
@@ -553,7 +553,7 @@ public class GameOnLevel : MonoBehaviour
         Vector3 curPos = shootingPoint.position;
         Vector3 resultForce = shootResultForce;
         int progress;
-        for (progress = 0; curPos.magnitude > planet.radius - 0.05f && progress < traejVertCount; progress++)
+        for (progress = 0; curPos.magnitude > planet.radius - 0.05f && progress < trajVertCount; progress++)
         {
             Vector3 gravityPoint = -curPos.normalized * gravity * 100 / (curPos).sqrMagnitude;
             trajPreviewLine.SetPosition(progress, curPos);
@@ -563,7 +563,7 @@ public class GameOnLevel : MonoBehaviour
             resultForce = resultForce + gravityPoint * deltaTime - resultForce * drag * deltaTime;
             curPos += resultForce * deltaTime;
         }
-        for (int i = progress; i < traejVertCount; i++)
+        for (int i = progress; i < trajVertCount; i++)
             trajPreviewLine.SetPosition(i, curPos);
     }
 
