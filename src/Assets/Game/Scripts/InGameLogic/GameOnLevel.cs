@@ -63,9 +63,8 @@ public class GameOnLevel : MonoBehaviour
     public float gravity = 9.81f;
     public float drag = 0.01f;
 
-    private Vector3 shootResultForce = Vector3.up; // F_fresult вектор реультируюі-йний вектор сили пострілу (красна стру-
-    //ля на рисунку визначення початкової точки
-    private Vector3 hardResultForce = Vector3.zero; // Fresult - вектор результуючої сили пострілу без плавного змінювання (рідкий зелений вектор на рисунку). Вони мають різну паля на рисунку визначення початкової точки)
+    private Vector3 shootResultForce = Vector3.up; // F_result - вектор результуючої сили пострілу (червона стрілка на рисунку визначення початкової точки)
+    private Vector3 hardResultForce = Vector3.zero; // Fresult - вектор результуючої сили пострілу без плавного змінювання (рідкий зелений вектор на рисунку)
     private Vector3 mousePosition = Vector3.zero;   // позиція мишки/останього тачу
     public float curForce;  // значення вектора сили пострілу згідно графіку в режимі ведення вогню "рух миші"
     public float curAngle;  // значення кута пострілу згідно графіку в режимі ведення вогню "рух миші"
