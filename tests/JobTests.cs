@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 public class JobTests
 {
 	[Fact]
-	public void Job01_Launch_LogsTheLaunchStartsTheStoreAndAdsAndOpensTheMenu()
+	public void Launch_LogsTheLaunchStartsTheStoreAndAdsAndOpensTheMenu()
 	{
 		Play.Start("Enter");
 		Play.Run("wait 0.5");
@@ -27,7 +27,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job02_LevelSelect_ButtonsShowTheirStateAndOnlyOpenLevelsStart()
+	public void LevelSelect_ButtonsShowTheirStateAndOnlyOpenLevelsStart()
 	{
 		Play.Start("Enter");
 		PlayerPrefs.SetInt("level_101_stars", 2);
@@ -50,7 +50,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job03_Purchases_AreCancelledUnpaidAndOnlyAGivenBalanceUnlocksItsGalaxy()
+	public void Purchases_AreCancelledUnpaidAndOnlyAGivenBalanceUnlocksItsGalaxy()
 	{
 		Play.Start("Enter");
 		Play.Run("wait 0.5", "click btnBuyGalaxy2");
@@ -70,7 +70,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job04_ShareForGalaxy3_FailsWithoutAnAccountAndTheStoryGivesTheGalaxy()
+	public void ShareForGalaxy3_FailsWithoutAnAccountAndTheStoryGivesTheGalaxy()
 	{
 		Play.Start("Enter");
 		Play.Run("wait 0.5", "click btnShareFacebook");
@@ -85,7 +85,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job05_Ads_FailedLoadsAreRetriedAndADisplayHidesTheCanvasAndPausesAudio()
+	public void Ads_FailedLoadsAreRetriedAndADisplayHidesTheCanvasAndPausesAudio()
 	{
 		var log = new StringWriter();
 		TextWriter stdout = Console.Out;
@@ -116,7 +116,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job06_LevelStart_BuildsThePlanetHudAndMusicOfTheChosenLevel()
+	public void LevelStart_BuildsThePlanetHudAndMusicOfTheChosenLevel()
 	{
 		Play.Start("Enter", firstStart: true);
 		PlayerPrefs.SetString("Sound", "False");
@@ -137,7 +137,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job07_EnemyWaves_ComeOnFreePointsOfTheirTypeAndPollute()
+	public void EnemyWaves_ComeOnFreePointsOfTheirTypeAndPollute()
 	{
 		GameOnLevel level = Play.Start("GameOnLevel", 101);
 		Play.Run("wait 2");
@@ -156,7 +156,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job08_AimAndShoot_TheShotFlysAsPreviewedAndDestroysTheEnemyItHits()
+	public void AimAndShoot_TheShotFlysAsPreviewedAndDestroysTheEnemyItHits()
 	{
 		GameOnLevel level = Play.Start("GameOnLevel", 101);
 		Enemy target = Play.WaitFor<Enemy>(e => Mathf.Abs(e.transform.position.x) < 1.3f && e.transform.position.y > 0);
@@ -184,7 +184,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job09_Bonuses_ACarriedBonusShotIsCollectedAndArmsItsWeaponOnce()
+	public void Bonuses_ACarriedBonusShotIsCollectedAndArmsItsWeaponOnce()
 	{
 		GameOnLevel level = Play.Start("GameOnLevel", 101);
 		Bonus bonus = Play.WaitFor<Bonus>();
@@ -205,7 +205,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job10_WinAndDefeat_AnOutlastedTimeLevelIsWonWithStarsThatAreSaved()
+	public void WinAndDefeat_AnOutlastedTimeLevelIsWonWithStarsThatAreSaved()
 	{
 		string prefs = Path.GetTempFileName();
 		Play.Start("Enter");
@@ -226,7 +226,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job11_PauseAndSettings_PauseKeepsSoundSettingsAndLeavesTheLevel()
+	public void PauseAndSettings_PauseKeepsSoundSettingsAndLeavesTheLevel()
 	{
 		GameOnLevel level = Play.Start("GameOnLevel", 101);
 		Play.Run("wait 1", "click btnPause");
@@ -246,7 +246,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job12_PinchZoom_ClampsTheCameraAndScalesTheBackground()
+	public void PinchZoom_ClampsTheCameraAndScalesTheBackground()
 	{
 		Play.Start("GameOnLevel", 101);
 		Play.Run("wait 3");
@@ -261,7 +261,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job13_Tutorial_OpensPausedOnTheFirstStartAndClosingResumes()
+	public void Tutorial_OpensPausedOnTheFirstStartAndClosingResumes()
 	{
 		GameOnLevel level = Play.Start("GameOnLevel", 101, firstStart: true);
 		Play.Run("wait 1.1");
@@ -273,7 +273,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job14_Comics_PlaysAndATapEndsItIntoTheMenu()
+	public void Comics_PlaysAndATapEndsItIntoTheMenu()
 	{
 		Play.Start("Comics");
 		Play.Run("wait 0.6");
@@ -286,7 +286,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job15_Equations_NestMaxMinAndRandomInArithmetic()
+	public void Equations_NestMaxMinAndRandomInArithmetic()
 	{
 		Assert.Equal(13, EquationParser.parseMathString("Max(2,Min(7,3))*4-10/5+7%4"));
 		Assert.Equal(6, EquationParser.parseMathString("Max(Random(5,5),Min(6,Max(1,9)))"));
@@ -296,7 +296,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job16_SpriteFades_TheMenuStartPlaneFadesAndGoes()
+	public void SpriteFades_TheMenuStartPlaneFadesAndGoes()
 	{
 		Play.Start("Menu");
 		var plane = Object.FindObjectOfType<FadeStartPlane>();
@@ -307,7 +307,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job17_Motion_CloudsSpinMountainsSwingRocksFaceOutTheCameraShakesAndGizmosBlink()
+	public void Motion_CloudsSpinMountainsSwingRocksFaceOutTheCameraShakesAndGizmosBlink()
 	{
 		GameOnLevel level = Play.Start("GameOnLevel", 101);
 		Play.Run("wait 2");
@@ -331,7 +331,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job18_TrailAndLayers_TheTrailKeepsItsLengthBehindTheShotAndRenderersTakeTheirLayer()
+	public void TrailAndLayers_TheTrailKeepsItsLengthBehindTheShotAndRenderersTakeTheirLayer()
 	{
 		GameOnLevel level = Play.Start("GameOnLevel", 101);
 		Play.Run("wait 1", "touch 640 300", "move 700 300", "wait 0.5", "release", "wait 0.5");
@@ -348,7 +348,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job19_Hud_FpsSliderUfoAndTheVolcanosVoice()
+	public void Hud_FpsSliderUfoAndTheVolcanosVoice()
 	{
 		GameOnLevel level = Play.Start("GameOnLevel", 101);
 		Play.Run("wait 1.5");
