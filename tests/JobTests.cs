@@ -290,9 +290,10 @@ public class JobTests
 	{
 		Assert.Equal(13, EquationParser.parseMathString("Max(2,Min(7,3))*4-10/5+7%4"));
 		Assert.Equal(6, EquationParser.parseMathString("Max(Random(5,5),Min(6,Max(1,9)))"));
+		CultureInfo culture = CultureInfo.CurrentCulture;
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-		Assert.Equal(5, EquationParser.parseMathString("Min(2.5,3)*2"));
-		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		try { Assert.Equal(5, EquationParser.parseMathString("Min(2.5,3)*2")); }
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]
