@@ -1,4 +1,4 @@
-// The rules, branches and error paths the jobs rest on.
+// The rules, branches and error paths that play rests on.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;

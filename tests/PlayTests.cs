@@ -1,4 +1,4 @@
-// One test a job of the game, each from the job's start in the example.
+// One test for each thing a player does, each begun as the example begins it.
 using System;
 using System.Globalization;
 using System.IO;
@@ -11,7 +11,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class JobTests
+public class PlayTests
 {
 	[Fact]
 	public void Launch_LogsTheLaunchStartsTheStoreAndAdsAndOpensTheMenu()
